@@ -22,6 +22,7 @@ namespace ZoomOSCSidecar.ViewModels
         private readonly string ipv4;
         private readonly string update;
         private readonly string message;
+        private readonly Timer trialTimer;
 
         public MainWindowViewModel()
         {
@@ -69,6 +70,10 @@ namespace ZoomOSCSidecar.ViewModels
             RVM = new ReceiveViewModel();
 
             Content = RVM;
+
+            trialTimer = new Timer(30 * 60 * 1000);
+            trialTimer.Elapsed += Timer_Elapsed;
+            trialTimer.Start();
         }
 
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
@@ -200,7 +205,7 @@ namespace ZoomOSCSidecar.ViewModels
                 return;
             }
             Shout("Exitting MWVM");
-            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows) || RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
                 (Avalonia.Application.Current.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime).Shutdown();
             }

@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.Pipes;
 using System.Reactive;
 using System.Text;
+using System.Runtime.InteropServices;
 
 using Avalonia.Controls.ApplicationLifetimes;
 
@@ -117,7 +118,7 @@ namespace ZoomOSCSidecar.ViewModels
                     var readBytes = pipeVar.Read(buffer, 0, buffer.Length);
                     ms.Write(buffer, 0, readBytes);
                 }
-                while (!pipeVar.IsMessageComplete);
+                while (pipeVar.ReadMode == PipeTransmissionMode.Message && !pipeVar.IsMessageComplete);
                 return ms.ToArray();
             }
         }
@@ -128,7 +129,7 @@ namespace ZoomOSCSidecar.ViewModels
                "psexecsvc",
                PipeDirection.InOut,
                NamedPipeServerStream.MaxAllowedServerInstances,
-               PipeTransmissionMode.Message,
+               RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte,
                PipeOptions.Asynchronous, PIPE_BUFFER_SIZE, PIPE_BUFFER_SIZE))
             {
                 StatusLines.Add(new StatusLine() { Text = "[*] Waiting for client connection...", Color = Brushes.White, Level = "High", Visibility = true});
@@ -199,7 +200,7 @@ namespace ZoomOSCSidecar.ViewModels
                                 initProfile.License = MainWindowViewModel.UVM.getLicenseKey() == null ? "null" : MainWindowViewModel.UVM.getLicenseKey();
 
                                 //convert the object from profile to a JSON Struct
-                                string initStruct = JsonSerializer.Serialize(initProfile, initProfile.GetType(), null).ToString();
+                                string initStruct = JsonSerializer.Serialize(initProfile, initProfile.GetType(), (JsonSerializerOptions)null).ToString();
                                 WriteMessage(initStruct);
                                 continue;
                             }

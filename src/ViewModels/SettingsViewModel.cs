@@ -533,24 +533,24 @@ namespace ZoomOSCSidecar.ViewModels
 
 
         /// <summary>
-        /// This writes the backing field directly. No change notification is raised, so a bound
-        /// view does not refresh, and no auto-save runs. An unknown option is ignored.
+        /// This sets the selection through its property, so a bound view refreshes and the
+        /// auto-save runs. An unknown option is ignored.
         /// </summary>
         public void updateSubcribeTo(string option){
             var index = listSubscribeOptions.IndexOf(option);
             if (index != -1) {
-                subscribeOptionSelected = subscribeOptions[index];
+                SubscribeOptionSelected = subscribeOptions[index];
             }
         }
 
         /// <summary>
-        /// This writes the backing field directly. No change notification is raised and no
+        /// This sets the selection through its property, so a bound view refreshes and the
         /// auto-save runs. An unknown option is ignored.
         /// </summary>
         public void updateGalleryTracking(string option){
             var index = listGalleryTrackingModes.IndexOf(option);
             if (index != -1) {
-                galleryTrackingModeSelected = galleryTrackingModes[index];
+                GalleryTrackingModeSelected = galleryTrackingModes[index];
             }
         }
 
@@ -582,7 +582,7 @@ namespace ZoomOSCSidecar.ViewModels
         private void CopyIPAddress()
         {
             // Copy IP Address gathered to system clipboard
-            Avalonia.Application.Current.Clipboard.SetTextAsync(userIP);
+            Program.GetMainWindow().Clipboard.SetTextAsync(userIP);
         }
 
         // Upgrade
@@ -747,9 +747,9 @@ namespace ZoomOSCSidecar.ViewModels
                 return;
             }
 
-            // Changing the path raises a notification but does not auto-save. The new path is
-            // stored on the next save triggered by another setting.
+            // The new path is auto-saved like every other setting.
             PerformanceConfigPath = path;
+            AutoSavePreferences();
         }
 
         // Reset
@@ -804,11 +804,10 @@ namespace ZoomOSCSidecar.ViewModels
         public void ResetProPrefs()
         {
             EditingPreferences = true;
-            // The mode and controlling-client selections are assigned through their fields, which
-            // raises no change notification and skips the Enable flag and auto-save logic in their
-            // setters. The OSC selection goes through its setter while auto-save is suppressed.
-            modeSelected = Modes[0];
-            controlClientOptionSelected = ControlClientOptions[0];
+            // Every selection goes through its setter while auto-save is suppressed, so the view
+            // and the Enable flags follow.
+            ModeSelected = Modes[0];
+            ControlClientOptionSelected = ControlClientOptions[0];
             AllowControlFromUser = AllowControlFromUserWaterMark;
             OSCControlOptionSelected = OSCControlOptions[0];
             OSCControlUser = OSCControlUserWaterMark;
@@ -858,9 +857,8 @@ namespace ZoomOSCSidecar.ViewModels
                         CompleteTransmissionPort = TxPort;
                         RxPort = profileSelected.ReceivePort != null ? profileSelected.ReceivePort : RxPort;
                         CompleteReceivingPort = RxPort;
-                        // ConfigPath is copied without a null check, so a file that lacks it
-                        // clears the path.
-                        PerformanceConfigPath = profileSelected.ConfigPath;
+                        // A file that lacks ConfigPath keeps the current path.
+                        PerformanceConfigPath = profileSelected.ConfigPath != null ? profileSelected.ConfigPath : PerformanceConfigPath;
 
                         if (!MainWindowViewModel.LVM.FreeTrialMode)
                         {

@@ -1,0 +1,25 @@
+using Avalonia.Headless.XUnit;
+using Xunit;
+using ZoomOSCSidecar.ViewModels;
+using ZoomOSCSidecar.Views;
+
+namespace ZoomOSCSidecar.Tests
+{
+    public class StartTests
+    {
+        [AvaloniaFact]
+        public void Start_ShowsTheStatusScreenAndListensOnThePipe()
+        {
+            var window = TestApp.Window;
+
+            Assert.True(window.IsVisible);
+            Assert.IsType<MainWindowViewModel>(window.DataContext);
+            Assert.Same(MainWindowViewModel.RVM, TestApp.Model.Content);
+            Assert.NotNull(TestApp.Find<ReceiveView>(v => true));
+            // The licence check at start runs through the licence stand-in, which refuses.
+            Assert.True(MainWindowViewModel.LVM.FreeTrialMode);
+            Assert.False(MainWindowViewModel.LVM.Authenticated);
+            Assert.NotNull(Host.Main);
+        }
+    }
+}
