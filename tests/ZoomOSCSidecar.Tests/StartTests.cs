@@ -14,8 +14,8 @@ namespace ZoomOSCSidecar.Tests
 
             Assert.True(window.IsVisible);
             Assert.IsType<MainWindowViewModel>(window.DataContext);
-            Assert.Same(MainWindowViewModel.RVM, TestApp.Model.Content);
-            Assert.NotNull(TestApp.Find<ReceiveView>(v => true));
+            Assert.IsType<ReceiveView>(TestApp.StartScreen);
+            Assert.Same(MainWindowViewModel.RVM, TestApp.StartScreenModel);
             // The licence check at start runs through the licence stand-in, which refuses.
             Assert.True(MainWindowViewModel.LVM.FreeTrialMode);
             Assert.False(MainWindowViewModel.LVM.Authenticated);

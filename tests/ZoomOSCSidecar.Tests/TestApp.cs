@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Controls.Platform;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
@@ -33,6 +34,7 @@ namespace ZoomOSCSidecar.Tests
         public static readonly string ConfigHome = Directory.CreateTempSubdirectory("app-tests-").FullName;
         public static readonly string LinkLog = Path.Combine(ConfigHome, "xdg-open.log");
         private static ClassicDesktopStyleApplicationLifetime lifetime;
+        public static ClassicDesktopStyleApplicationLifetime Lifetime => lifetime;
 
         public static AppBuilder BuildAvaloniaApp()
         {
@@ -44,15 +46,30 @@ namespace ZoomOSCSidecar.Tests
             var builder = Program.BuildAvaloniaApp().UseHeadless(new AvaloniaHeadlessPlatformOptions());
             lifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
             typeof(AppBuilder).GetField("_lifetime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(builder, lifetime);
-            return builder;
+            return builder.With<IStorageProviderFactory>(Dialogs.Picker);
         }
+
+        /// <summary>The screen that the main window showed when it opened.</summary>
+        public static UserControl StartScreen { get; private set; }
+        public static object StartScreenModel { get; private set; }
 
         public static MainWindow Window
         {
             get
             {
                 if (!lifetime.MainWindow.IsVisible)
+                {
+                    // After a test has ended the app, its window opens again on the same models.
+                    if (StartScreen != null)
+                        lifetime.MainWindow = new MainWindow { DataContext = lifetime.MainWindow.DataContext };
                     lifetime.MainWindow.Show();
+                    Dispatcher.UIThread.RunJobs();
+                    if (StartScreen == null)
+                    {
+                        StartScreen = lifetime.MainWindow.GetVisualDescendants().OfType<UserControl>().FirstOrDefault();
+                        StartScreenModel = StartScreen?.DataContext;
+                    }
+                }
                 return (MainWindow)lifetime.MainWindow;
             }
         }
@@ -60,6 +77,20 @@ namespace ZoomOSCSidecar.Tests
         internal static MainWindowViewModel Model => (MainWindowViewModel)Window.DataContext;
 
         public static string AutoSaveFile => Path.Combine(ConfigHome, "ZoomOSCSidecar\\\\ZoomOSCPreferences.zosc");
+
+        /// <summary>The auto-save file's text, or "" while there is none or it is being written.</summary>
+        public static string AutoSaved()
+        {
+            try
+            {
+                using var file = new FileStream(AutoSaveFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
+                return new StreamReader(file).ReadToEnd();
+            }
+            catch (IOException)
+            {
+                return "";
+            }
+        }
 
         /// <summary>Runs the UI thread's jobs until the condition holds, for five seconds at most.</summary>
         public static bool Until(Func<bool> condition, int milliseconds = 5000)
@@ -92,8 +123,11 @@ namespace ZoomOSCSidecar.Tests
 
         public static void Press(Window window, string caption)
         {
-            var button = window.GetVisualDescendants().OfType<Button>().First(b => (b.Content as string) == caption);
-            button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+            var button = window.GetVisualDescendants().OfType<Button>().First(b => (b.Content as string) == caption && b.IsEffectivelyVisible);
+            if (button.Command != null)
+                button.Command.Execute(button.CommandParameter);
+            else
+                button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
             Dispatcher.UIThread.RunJobs();
         }
     }
