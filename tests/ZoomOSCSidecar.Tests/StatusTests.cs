@@ -104,10 +104,13 @@ namespace ZoomOSCSidecar.Tests
         public void UpdateSubscribeAndGalleryTracking_ChangeTheSelections_AndAutoSave()
         {
             var settings = MainWindowViewModel.SVM;
+            TestApp.Model.Settings();
             Host.Main.Send("update subscribe: All");
             Host.Main.Send("update gallery tracking: Zoom ID");
             Assert.True(TestApp.Until(() => settings.GalleryTrackingModeSelected.GalleryTrackingMode == "Zoom ID"));
             Assert.Equal("All", settings.SubscribeOptionSelected.SubscribeOption);
+            Assert.NotNull(TestApp.Find<ComboBox>(c => c.SelectedItem == settings.SubscribeOptionSelected));
+            Assert.NotNull(TestApp.Find<ComboBox>(c => c.SelectedItem == settings.GalleryTrackingModeSelected));
             Assert.True(TestApp.Until(() => TestApp.AutoSaved().Contains("\"GalleryTracking\":\"Zoom ID\"")));
             Assert.Contains("\"SubscribeTo\":\"All\"", TestApp.AutoSaved());
 

@@ -93,15 +93,15 @@ namespace ZoomOSCSidecar.Tests
         [AvaloniaFact]
         public void Deactivate_FromPro_ReportsDeactivated_AndResetsTheRemoteControlChoices()
         {
+            TestApp.Model.Upgrade();
             Host.Main.Send("ZoomOSC Pro: PRO-KEY");
+            Button deactivate = null;
+            Assert.True(TestApp.Until(() => (deactivate = TestApp.Find<Button>(b => (b.Content as string) == "Deactivate Application" && b.IsEffectivelyVisible)) != null));
             Assert.False(MainWindowViewModel.LVM.FreeTrialMode);
             var settings = MainWindowViewModel.SVM;
             settings.ModeSelected = settings.Modes.First(m => m.AllowControl == "Specific User");
             settings.ControlClientOptionSelected = settings.ControlClientOptions.Last();
 
-            TestApp.Model.Upgrade();
-            var deactivate = TestApp.Find<Button>(b => (b.Content as string) == "Deactivate Application");
-            Assert.True(deactivate.IsEffectivelyVisible);
             TestApp.Press(TestApp.Window, "Deactivate Application");
 
             Assert.Equal("true", Host.Main.Ask("deactivated?"));
