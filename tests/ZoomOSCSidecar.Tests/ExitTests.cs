@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Input;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Xunit;
@@ -20,8 +19,6 @@ namespace ZoomOSCSidecar.Tests
 
     public class ExitTests
     {
-        private static void Run(ICommand command) => command.Execute(null);
-
         [AvaloniaFact]
         public void CloseAndMinimize_CloseAsksFirst_NoKeepsTheAppRunning_YesEndsIt()
         {
@@ -29,7 +26,7 @@ namespace ZoomOSCSidecar.Tests
             Assert.Equal(WindowState.Minimized, TestApp.Window.WindowState);
             TestApp.Window.WindowState = WindowState.Normal;
 
-            Run(MainWindowViewModel.RVM.ExitCommand);
+            TestApp.Run(MainWindowViewModel.RVM.ExitCommand);
             var box = TestApp.OpenBox();
             Assert.Equal("Are you sure you want to exit? \n (This will close the ZoomOSC Meeting)", box.FindControl<TextBlock>("Text").Text);
             TestApp.Press(box, "No");
@@ -37,7 +34,7 @@ namespace ZoomOSCSidecar.Tests
 
             var ended = false;
             TestApp.Lifetime.Exit += (_, _) => ended = true;
-            Run(MainWindowViewModel.RVM.ExitCommand);
+            TestApp.Run(MainWindowViewModel.RVM.ExitCommand);
             TestApp.Press(TestApp.OpenBox(), "Yes");
             Assert.True(TestApp.Until(() => ended));
         }

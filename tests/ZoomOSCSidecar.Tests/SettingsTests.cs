@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Windows.Input;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
@@ -14,8 +13,6 @@ namespace ZoomOSCSidecar.Tests
     public class SettingsTests
     {
         private static SettingsViewModel Settings => MainWindowViewModel.SVM;
-
-        private static void Run(ICommand command) => command.Execute(null);
 
         private static string TempFile(string name, string text = null)
         {
@@ -58,13 +55,13 @@ namespace ZoomOSCSidecar.Tests
         public void SaveAndLoadPreferences_WriteAndReadTheProfile_AnUnknownOptionBringsTheErrorAndDefaults()
         {
             Dialogs.Picker.Path = TempFile("saved.zosc");
-            Run(Settings.EditPreferencesCommand);
+            TestApp.Run(Settings.EditPreferencesCommand);
             Assert.True(TestApp.Until(() => File.Exists(Dialogs.Picker.Path) && File.ReadAllText(Dialogs.Picker.Path).EndsWith("}")));
             Assert.Contains("\"Rate\":\"" + Settings.OutputRateOptionSelected.OutputRate + "\"", File.ReadAllText(Dialogs.Picker.Path));
 
             var targets = Settings.PerformanceConfigPath;
             Dialogs.Picker.Path = TempFile("load.zosc", "{\"TransmitIP\":\"127.0.0.5\",\"TransmitPort\":\"5005\",\"Rate\":\"10ms\",\"SubscribeTo\":\"Panelists\"}");
-            Run(Settings.LoadPreferencesCommand);
+            TestApp.Run(Settings.LoadPreferencesCommand);
             Assert.True(TestApp.Until(() => Settings.TxIP == "127.0.0.5"));
             Assert.Equal("5005", Settings.CollectCurrentProfile().TransmitPort);
             Assert.Equal("10ms", Settings.OutputRateOptionSelected.OutputRate);
@@ -72,7 +69,7 @@ namespace ZoomOSCSidecar.Tests
             Assert.Equal(targets, Settings.PerformanceConfigPath);
 
             Dialogs.Picker.Path = TempFile("bad.zosc", "{\"SubscribeTo\":\"Everyone\"}");
-            Run(Settings.LoadPreferencesCommand);
+            TestApp.Run(Settings.LoadPreferencesCommand);
             var box = TestApp.OpenBox();
             Assert.Equal("Error", box.FindControl<TextBlock>("Title").Text);
             TestApp.Press(box, "No");
@@ -88,12 +85,12 @@ namespace ZoomOSCSidecar.Tests
             Assert.True(TestApp.Until(() => TestApp.AutoSaved().Contains("7101")));
             TestApp.Until(() => false, 700);
 
-            Run(Settings.ResetCommand);
+            TestApp.Run(Settings.ResetCommand);
             TestApp.Press(TestApp.OpenBox(), "No");
             Assert.Equal("7101", Settings.TxPort);
             Assert.True(File.Exists(TestApp.AutoSaveFile));
 
-            Run(Settings.ResetCommand);
+            TestApp.Run(Settings.ResetCommand);
             TestApp.Press(TestApp.OpenBox(), "Yes");
             Assert.True(TestApp.Until(() => Settings.TxPort == "1234"));
             Assert.Equal("1234", Settings.CollectCurrentProfile().TransmitPort);
@@ -105,7 +102,7 @@ namespace ZoomOSCSidecar.Tests
         {
             TestApp.Model.Settings();
             Dialogs.Picker.Path = TempFile("targets.txt", "");
-            Run(Settings.LoadCommand);
+            TestApp.Run(Settings.LoadCommand);
 
             Assert.True(TestApp.Until(() => Settings.PerformanceConfigPath == Dialogs.Picker.Path));
             Assert.NotNull(TestApp.Find<TextBlock>(t => t.Text == Dialogs.Picker.Path));
@@ -116,7 +113,7 @@ namespace ZoomOSCSidecar.Tests
         public void Apply_HandsTheSettingsToTheHost()
         {
             _ = Host.Main;
-            Run(Settings.AlertChangesCommand);
+            TestApp.Run(Settings.AlertChangesCommand);
 
             var message = Host.Main.Receive();
             Assert.StartsWith("Struct update: {", message);
@@ -126,7 +123,7 @@ namespace ZoomOSCSidecar.Tests
         [AvaloniaFact]
         public void CopyIP_PutsTheUsersIPOnTheClipboard()
         {
-            Run(Settings.CopyIP);
+            TestApp.Run(Settings.CopyIP);
 
             var clipboard = TestApp.Window.Clipboard.GetTextAsync();
             Assert.True(TestApp.Until(() => clipboard.IsCompleted));

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
@@ -33,8 +34,7 @@ namespace ZoomOSCSidecar.Tests
     {
         public static readonly string ConfigHome = Directory.CreateTempSubdirectory("app-tests-").FullName;
         public static readonly string LinkLog = Path.Combine(ConfigHome, "xdg-open.log");
-        private static ClassicDesktopStyleApplicationLifetime lifetime;
-        public static ClassicDesktopStyleApplicationLifetime Lifetime => lifetime;
+        public static ClassicDesktopStyleApplicationLifetime Lifetime { get; private set; }
 
         public static AppBuilder BuildAvaloniaApp()
         {
@@ -44,8 +44,8 @@ namespace ZoomOSCSidecar.Tests
             Environment.SetEnvironmentVariable("PATH", stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
             // Program's builder, with the desktop lifetime that its start would give the app.
             var builder = Program.BuildAvaloniaApp().UseHeadless(new AvaloniaHeadlessPlatformOptions());
-            lifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
-            typeof(AppBuilder).GetField("_lifetime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(builder, lifetime);
+            Lifetime = new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            typeof(AppBuilder).GetField("_lifetime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(builder, Lifetime);
             return builder.With<IStorageProviderFactory>(Dialogs.Picker);
         }
 
@@ -57,20 +57,20 @@ namespace ZoomOSCSidecar.Tests
         {
             get
             {
-                if (!lifetime.MainWindow.IsVisible)
+                if (!Lifetime.MainWindow.IsVisible)
                 {
                     // After a test has ended the app, its window opens again on the same models.
                     if (StartScreen != null)
-                        lifetime.MainWindow = new MainWindow { DataContext = lifetime.MainWindow.DataContext };
-                    lifetime.MainWindow.Show();
+                        Lifetime.MainWindow = new MainWindow { DataContext = Lifetime.MainWindow.DataContext };
+                    Lifetime.MainWindow.Show();
                     Dispatcher.UIThread.RunJobs();
                     if (StartScreen == null)
                     {
-                        StartScreen = lifetime.MainWindow.GetVisualDescendants().OfType<UserControl>().FirstOrDefault();
+                        StartScreen = Lifetime.MainWindow.GetVisualDescendants().OfType<UserControl>().FirstOrDefault();
                         StartScreenModel = StartScreen?.DataContext;
                     }
                 }
-                return (MainWindow)lifetime.MainWindow;
+                return (MainWindow)Lifetime.MainWindow;
             }
         }
 
@@ -120,6 +120,8 @@ namespace ZoomOSCSidecar.Tests
             Until(() => (box = Window.OwnedWindows.OfType<MessageBox>().FirstOrDefault()) != null);
             return box;
         }
+
+        public static void Run(ICommand command) => command.Execute(null);
 
         public static void Press(Window window, string caption)
         {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using System.Timers;
-using System.Windows.Input;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Xunit;
@@ -17,8 +16,6 @@ namespace ZoomOSCSidecar.Tests
     public class UpgradeTests
     {
         private static UpgradeViewModel Upgrade => MainWindowViewModel.UVM;
-
-        private static void Run(ICommand command) => command.Execute(null);
 
         private static string LicenseReported() => JsonSerializer.Deserialize<Profile>(Host.Main.Ask("struct info")).License;
 
@@ -35,7 +32,7 @@ namespace ZoomOSCSidecar.Tests
             Assert.Equal("ABCD-1234", LicenseReported());
 
             Upgrade.LicenseInput = "";
-            Run(Upgrade.UpgradeCommand);
+            TestApp.Run(Upgrade.UpgradeCommand);
             Assert.Equal("", LicenseReported());
         }
 
@@ -43,9 +40,9 @@ namespace ZoomOSCSidecar.Tests
         public void Links_AreHandedToTheSystemsOpener()
         {
             File.Delete(TestApp.LinkLog);
-            Run(Upgrade.UpdateCommand);
-            Run(Upgrade.ZoomOSCCommand);
-            Run(Upgrade.LiminalCommand);
+            TestApp.Run(Upgrade.UpdateCommand);
+            TestApp.Run(Upgrade.ZoomOSCCommand);
+            TestApp.Run(Upgrade.LiminalCommand);
             var end = new Window { DataContext = MainWindowViewModel.EVM, Content = new EndView() };
             end.Show();
             TestApp.Press(end, MainWindowViewModel.EVM.Mail);
