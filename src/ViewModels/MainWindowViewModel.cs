@@ -26,8 +26,8 @@ namespace ZoomOSCSidecar.ViewModels
 
         public MainWindowViewModel()
         {
-            CwdAssets = Environment.CurrentDirectory + "\\sw\\";
-            UserPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ZoomOSCSidecar\\");
+            CwdAssets = Path.Combine(Environment.CurrentDirectory, "sw") + Path.DirectorySeparatorChar;
+            UserPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ZoomOSCSidecar") + Path.DirectorySeparatorChar;
             if (!Directory.Exists(UserPath))
             {
                 Directory.CreateDirectory(UserPath);

@@ -17,6 +17,7 @@ using Avalonia.Media;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Text.Json;
+using Avalonia.Threading;
 
 namespace ZoomOSCSidecar.ViewModels
 {
@@ -95,7 +96,7 @@ namespace ZoomOSCSidecar.ViewModels
             char nil = '\0';
             input += nil;
             byte[] outBytes = System.Text.Encoding.Unicode.GetBytes(input);
-            MainWindowViewModel.SVM.StatusValue = "" + pipe.CanWrite;
+            MainWindowViewModel.SVM.StatusValue = MainWindowViewModel.Shout("" + pipe.CanWrite, MainWindowViewModel.SVM.StatusValue);
             var streamWriter = new StreamWriter(pipe);
             streamWriter.AutoFlush = true;
             try
@@ -132,7 +133,7 @@ namespace ZoomOSCSidecar.ViewModels
                RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? PipeTransmissionMode.Message : PipeTransmissionMode.Byte,
                PipeOptions.Asynchronous, PIPE_BUFFER_SIZE, PIPE_BUFFER_SIZE))
             {
-                StatusLines.Add(new StatusLine() { Text = "[*] Waiting for client connection...", Color = Brushes.White, Level = "High", Visibility = true});
+                Dispatcher.UIThread.Post(() => StatusLines.Add(new StatusLine() { Text = "[*] Waiting for client connection...", Color = Brushes.White, Level = "High", Visibility = true}));
                 pipe.WaitForConnection();
                 bool success = true;
                 string message = "";
@@ -147,6 +148,9 @@ namespace ZoomOSCSidecar.ViewModels
                             if (success)
                             {
                                 messageBytes = ReadMessage(pipe);
+                                // No bytes: the host program has disconnected.
+                                if (messageBytes.Length == 0)
+                                    break;
                                 message = System.Text.Encoding.Unicode.GetString(messageBytes);
                                 message = message.Substring(0, message.Length - 1);
                             }
@@ -224,7 +228,7 @@ namespace ZoomOSCSidecar.ViewModels
                             newLine.Level = message.IndexOf("Error:") == 0 ? "Error" : (message.IndexOf("Warning:") == 0 ? "Warning" : "All");
                             if (message.IndexOf("All:") != 0 && newLine.Level == "All")
                             {
-                                string liveOut = System.Text.Encoding.ASCII.GetString(messageBytes);
+                                string liveOut = message;
                                 if(statusLinger >= 100)
                                 {
                                     StatusValue = StatusValue.Substring(StatusValue.IndexOf('\n') + 1) + "\n" + liveOut;
@@ -250,11 +254,14 @@ namespace ZoomOSCSidecar.ViewModels
                             {
                                 newLine.Visibility = true;
                             }
-                            if (StatusLines.Count >= 100)
+                            Dispatcher.UIThread.Post(() =>
                             {
-                                StatusLines.Remove(StatusLines[0]);
-                            }
-                            StatusLines.Add(newLine);
+                                if (StatusLines.Count >= 100)
+                                {
+                                    StatusLines.Remove(StatusLines[0]);
+                                }
+                                StatusLines.Add(newLine);
+                            });
                         }
                     }
                     catch
@@ -275,11 +282,11 @@ namespace ZoomOSCSidecar.ViewModels
         public ReactiveCommand<Unit, Unit> UpdateStatusPageCommand { get; }
         public void UpdateStatusPageFunction(string visibilityLevel)
         {
-            StatusValue = LoggingLevelSelected.VisibilityLevel + " to " + visibilityLevel;
+            StatusValue = StatusValue + "\n" + LoggingLevelSelected.VisibilityLevel + " to " + visibilityLevel;
             List<string> loggingOptions = new List<string> { "Errors", "Errors and Warnings", "All" };
             for (int i = StatusLines.Count()-1; i >= 0; i--)
             {
-                StatusValue = StatusValue + "\n this function should be ending after 2: " + i;
+                MainWindowViewModel.Shout("this function should be ending after 2: " + i);
                 StatusLine line = StatusLines[i];
                 if (visibilityLevel == "Errors")
                 {

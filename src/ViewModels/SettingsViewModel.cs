@@ -133,13 +133,13 @@ namespace ZoomOSCSidecar.ViewModels
             Message = _message;
 
             string testString = "C:\\Users\\";
-            // Index of the backslash that ends the user folder name
-            int index = UserPath.IndexOf('\\' , testString.Length + 1);
+            // Index of the separator that ends the user folder name
+            int index = UserPath.IndexOf(Path.DirectorySeparatorChar, testString.Length + 1);
 
             // Continuing that example, the result is "C:\Users\ab\Documents\target_list.txt". This
             // is only the initial value: a loaded or auto-saved profile replaces it through
             // ConfigPath.
-            PerformanceConfigPath = UserPath.Substring(0,index) + @"\Documents\target_list.txt";
+            PerformanceConfigPath = Path.Combine(UserPath.Substring(0,index), "Documents", "target_list.txt");
             StatusValue = PerformanceConfigPath;
 
             // Fill UI drop box elements
@@ -769,8 +769,8 @@ namespace ZoomOSCSidecar.ViewModels
             EditingPreferences = true;
             
             // Check for an existing auto-save file
-            if (File.Exists(UserPath + "\\ZoomOSCPreferences.zosc")) {
-                File.Delete(UserPath + "\\ZoomOSCPreferences.zosc");
+            if (File.Exists(Path.Combine(UserPath, "ZoomOSCPreferences.zosc"))) {
+                File.Delete(Path.Combine(UserPath, "ZoomOSCPreferences.zosc"));
             }
             TxIP = "127.0.0.1";
             // The Complete* values are set together with the visible text so that
@@ -947,7 +947,7 @@ namespace ZoomOSCSidecar.ViewModels
         // Fill profiles from preferences file
         private async void CheckForPreferencesFile(){
 
-            string path = UserPath + "\\ZoomOSCPreferences.zosc";
+            string path = Path.Combine(UserPath, "ZoomOSCPreferences.zosc");
 
             // Check for an existing auto-save file
             if (File.Exists(path))
@@ -1012,7 +1012,7 @@ namespace ZoomOSCSidecar.ViewModels
                     // If the file is kept, the next auto-save overwrites it anyway.
                     if (await MessageBox.Show("Error", "Error reading from preferences file.\n Resetting to default values.\n\n Would you like to delete the file?", MessageBox.MessageBoxButtons.YesNo) == MessageBox.MessageBoxResult.Yes)
                     {
-                        File.Delete(UserPath + "\\ZoomOSCPreferences.zosc");
+                        File.Delete(Path.Combine(UserPath, "ZoomOSCPreferences.zosc"));
                     }
                     profileSelected = new Profile()
                     {
@@ -1113,7 +1113,12 @@ namespace ZoomOSCSidecar.ViewModels
             // This delay is so that we don't hit the file too many times
             await Task.Delay(500);
 
-            path = UserPath + "\\ZoomOSCPreferences.zosc";
+            // Until the auto-save file read at start has been applied, the current values are not
+            // the user's and are not written over it.
+            if (profileSelected == null)
+                return;
+
+            path = Path.Combine(UserPath, "ZoomOSCPreferences.zosc");
 
             // Check for and create if not existing auto save file
             if (!File.Exists(path))

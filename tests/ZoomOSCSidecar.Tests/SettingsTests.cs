@@ -48,6 +48,13 @@ namespace ZoomOSCSidecar.Tests
             Assert.Equal("7002", next.RxPort);
             Assert.Equal("Disabled", next.ModeSelected.AllowControl);
             Assert.False(next.EnableControlFromUser);
+
+            // A change in the two seconds before the saved values are applied writes nothing over them.
+            var saved = TestApp.AutoSaved();
+            var early = new SettingsViewModel("0.0.0.0", "", "");
+            early.updateSubcribeTo("Gallery");
+            TestApp.Until(() => false, 700);
+            Assert.Equal(saved, TestApp.AutoSaved());
             Settings.ModeSelected = Settings.Modes[0];
         }
 

@@ -1,8 +1,10 @@
+using System.Collections.Specialized;
 using System.Linq;
 using System.Text.Json;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Media;
+using Avalonia.Threading;
 using Xunit;
 using ZoomOSCSidecar.Models;
 using ZoomOSCSidecar.ViewModels;
@@ -26,7 +28,7 @@ namespace ZoomOSCSidecar.Tests
             Host.Main.Send("Warning: slow network");
             Host.Main.Send("All: joined");
             Host.Main.Send("just some output");
-            Assert.True(TestApp.Until(() => Status.StatusValue.Contains("j\0u\0s\0t")));
+            Assert.True(TestApp.Until(() => Status.StatusValue.Contains("\njust some output") && Status.StatusLines.Any(l => l.Text.EndsWith("All: joined"))));
 
             Assert.Equal(Brushes.Red, LastLine("Error: disk full").Color);
             Assert.Equal(Brushes.Yellow, LastLine("Warning: slow network").Color);
@@ -44,6 +46,10 @@ namespace ZoomOSCSidecar.Tests
         {
             TestApp.Model.Receive();
             Status.LoggingLevelSelected = Status.LoggingLevelOptions[2];
+            var offTheUIThread = false;
+            NotifyCollectionChangedEventHandler changed = (s, e) => offTheUIThread |= !Dispatcher.UIThread.CheckAccess();
+            Status.StatusLines.CollectionChanged += changed;
+            Host.Main.Send("old output");
             Host.Main.Send("Error: old error");
             Host.Main.Send("Warning: old warning");
             Host.Main.Send("All: old line");
@@ -53,6 +59,8 @@ namespace ZoomOSCSidecar.Tests
             Assert.True(LastLine("Error: old error").Visibility);
             Assert.False(LastLine("Warning: old warning").Visibility);
             Assert.False(LastLine("All: old line").Visibility);
+            Assert.Contains("\nold output", Status.StatusValue);
+            Assert.DoesNotContain("this function should be ending", Status.StatusValue);
             Host.Main.Send("Warning: new warning");
             Assert.True(TestApp.Until(() => Status.StatusLines.Any(l => l.Text.EndsWith("Warning: new warning"))));
             Assert.False(LastLine("Warning: new warning").Visibility);
@@ -65,6 +73,8 @@ namespace ZoomOSCSidecar.Tests
 
             Status.LoggingLevelSelected = Status.LoggingLevelOptions.First(o => o.VisibilityLevel == "All");
             Assert.True(LastLine("All: old line").Visibility);
+            Status.StatusLines.CollectionChanged -= changed;
+            Assert.False(offTheUIThread);
         }
 
         [AvaloniaFact]
@@ -122,7 +132,7 @@ namespace ZoomOSCSidecar.Tests
         }
 
         [AvaloniaFact]
-        public void ErrorExit_EndsTheLoop_AndAsksToExit()
+        public void ErrorExitOrDisconnect_EndsTheLoop_AndAsksToExit()
         {
             _ = Host.Main;
             var status = new ReceiveViewModel();
@@ -133,6 +143,15 @@ namespace ZoomOSCSidecar.Tests
             var box = TestApp.OpenBox();
             Assert.NotNull(box);
             Assert.Equal("Exit", box.FindControl<TextBlock>("Title").Text);
+            TestApp.Press(box, "No");
+            Assert.True(TestApp.Until(() => !box.IsVisible));
+
+            var left = new ReceiveViewModel();
+            var gone = new Host();
+            gone.Close();
+
+            box = TestApp.OpenBox();
+            Assert.NotNull(box);
             TestApp.Press(box, "No");
             Assert.True(TestApp.Until(() => !box.IsVisible));
         }

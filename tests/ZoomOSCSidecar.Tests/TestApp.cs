@@ -76,7 +76,7 @@ namespace ZoomOSCSidecar.Tests
 
         internal static MainWindowViewModel Model => (MainWindowViewModel)Window.DataContext;
 
-        public static string AutoSaveFile => Path.Combine(ConfigHome, "ZoomOSCSidecar\\\\ZoomOSCPreferences.zosc");
+        public static string AutoSaveFile => Path.Combine(ConfigHome, "ZoomOSCSidecar", "ZoomOSCPreferences.zosc");
 
         /// <summary>The auto-save file's text, or "" while there is none or it is being written.</summary>
         public static string AutoSaved()
@@ -180,6 +180,8 @@ namespace ZoomOSCSidecar.Tests
             Assert.True(TestApp.Until(() => read.IsCompleted), "no answer from the app");
             return read.Result;
         }
+
+        public void Close() => pipe.Dispose();
 
         public string Ask(string message)
         {
