@@ -159,8 +159,8 @@ namespace ZoomOSCSidecar.ViewModels
                             string subscribeString = "update subscribe: ";
                             if (message.IndexOf(subscribeString) != -1)
                             {
-                                string url = message.Substring(message.IndexOf(subscribeString) + subscribeString.Length, message.Length - (message.IndexOf(subscribeString) + subscribeString.Length));
-                                MainWindowViewModel.SVM.updateSubcribeTo(url);
+                                string option = message.Substring(message.IndexOf(subscribeString) + subscribeString.Length, message.Length - (message.IndexOf(subscribeString) + subscribeString.Length));
+                                MainWindowViewModel.SVM.updateSubscribeTo(option);
                                 continue;
                             }
                             string tracking = "update gallery tracking: ";

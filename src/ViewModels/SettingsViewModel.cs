@@ -112,7 +112,7 @@ namespace ZoomOSCSidecar.ViewModels
 
 
 
-            ApplyMode = ReactiveCommand.Create(ApplyModeFunctionAsync);
+            ApplyMode = ReactiveCommand.Create(ApplyModeFunction);
             StatusValue = $"The UserPath is {UserPath}";
 
             EditPreferencesCommand = ReactiveCommand.Create(EditPreferencesFunction);
@@ -132,9 +132,9 @@ namespace ZoomOSCSidecar.ViewModels
             Update = _update;
             Message = _message;
 
-            string testString = "C:\\Users\\";
+            string usersFolderPrefix = "C:\\Users\\";
             // Index of the separator that ends the user folder name
-            int index = UserPath.IndexOf(Path.DirectorySeparatorChar, testString.Length + 1);
+            int index = UserPath.IndexOf(Path.DirectorySeparatorChar, usersFolderPrefix.Length + 1);
 
             // Continuing that example, the result is "C:\Users\ab\Documents\target_list.txt". This
             // is only the initial value: a loaded or auto-saved profile replaces it through
@@ -536,7 +536,7 @@ namespace ZoomOSCSidecar.ViewModels
         /// This sets the selection through its property, so a bound view refreshes and the
         /// auto-save runs. An unknown option is ignored.
         /// </summary>
-        public void updateSubcribeTo(string option){
+        public void updateSubscribeTo(string option){
             var index = listSubscribeOptions.IndexOf(option);
             if (index != -1) {
                 SubscribeOptionSelected = subscribeOptions[index];
@@ -679,7 +679,7 @@ namespace ZoomOSCSidecar.ViewModels
             get;
         }
 
-        private void ApplyModeFunctionAsync()
+        private void ApplyModeFunction()
         {
 
         }
@@ -1101,8 +1101,8 @@ namespace ZoomOSCSidecar.ViewModels
 
                 // GetBytes never adds the byte order mark, even with the encoder built to emit
                 // one, so the file holds plain UTF-8 JSON.
-                Byte[] jsonJson = new UTF8Encoding(true).GetBytes(jsonString);
-                fs.Write(jsonJson, 0, jsonJson.Length);
+                Byte[] jsonBytes = new UTF8Encoding(true).GetBytes(jsonString);
+                fs.Write(jsonBytes, 0, jsonBytes.Length);
             }
         }
 

@@ -176,7 +176,7 @@ namespace ZoomOSCSidecar.ViewModels
         }
 
         public ReactiveCommand<Unit, Unit> ApplyMode { get; }
-        void ApplyModeFunctionAsync()
+        void ApplyModeFunction()
         {
         }
 

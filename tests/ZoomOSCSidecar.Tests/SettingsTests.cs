@@ -52,7 +52,7 @@ namespace ZoomOSCSidecar.Tests
             // A change in the two seconds before the saved values are applied writes nothing over them.
             var saved = TestApp.AutoSaved();
             var early = new SettingsViewModel("0.0.0.0", "", "");
-            early.updateSubcribeTo("Gallery");
+            early.updateSubscribeTo("Gallery");
             TestApp.Until(() => false, 700);
             Assert.Equal(saved, TestApp.AutoSaved());
             Settings.ModeSelected = Settings.Modes[0];
