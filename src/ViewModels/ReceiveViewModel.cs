@@ -87,14 +87,13 @@ namespace ZoomOSCSidecar.ViewModels
 
         private async void Activate()
         {
-            int result = await Task.Run(() => CheckPipe());
+            await Task.Run(() => CheckPipe());
             MainWindowViewModel.MainExit();
         }
         public void WriteMessage(string input)
         {
             notWriting = false;
-            char nil = '\0';
-            input += nil;
+            input += '\0';
             byte[] outBytes = System.Text.Encoding.Unicode.GetBytes(input);
             MainWindowViewModel.SVM.StatusValue = MainWindowViewModel.Shout("" + pipe.CanWrite, MainWindowViewModel.SVM.StatusValue);
             var streamWriter = new StreamWriter(pipe);
@@ -204,7 +203,7 @@ namespace ZoomOSCSidecar.ViewModels
                                 initProfile.License = MainWindowViewModel.UVM.getLicenseKey() == null ? "null" : MainWindowViewModel.UVM.getLicenseKey();
 
                                 //convert the object from profile to a JSON Struct
-                                string initStruct = JsonSerializer.Serialize(initProfile, initProfile.GetType(), (JsonSerializerOptions)null).ToString();
+                                string initStruct = JsonSerializer.Serialize(initProfile, initProfile.GetType());
                                 WriteMessage(initStruct);
                                 continue;
                             }
@@ -228,14 +227,13 @@ namespace ZoomOSCSidecar.ViewModels
                             newLine.Level = message.IndexOf("Error:") == 0 ? "Error" : (message.IndexOf("Warning:") == 0 ? "Warning" : "All");
                             if (message.IndexOf("All:") != 0 && newLine.Level == "All")
                             {
-                                string liveOut = message;
                                 if(statusLinger >= 100)
                                 {
-                                    StatusValue = StatusValue.Substring(StatusValue.IndexOf('\n') + 1) + "\n" + liveOut;
+                                    StatusValue = StatusValue.Substring(StatusValue.IndexOf('\n') + 1) + "\n" + message;
                                 }
                                 else
                                 {
-                                    StatusValue = StatusValue + "\n" + liveOut;
+                                    StatusValue = StatusValue + "\n" + message;
                                 }
                                 statusLinger++;
                                 continue;
@@ -283,7 +281,6 @@ namespace ZoomOSCSidecar.ViewModels
         public void UpdateStatusPageFunction(string visibilityLevel)
         {
             StatusValue = StatusValue + "\n" + LoggingLevelSelected.VisibilityLevel + " to " + visibilityLevel;
-            List<string> loggingOptions = new List<string> { "Errors", "Errors and Warnings", "All" };
             for (int i = StatusLines.Count()-1; i >= 0; i--)
             {
                 MainWindowViewModel.Shout("this function should be ending after 2: " + i);

@@ -182,9 +182,8 @@ namespace ZoomOSCSidecar.ViewModels
             CheckForPreferencesFile();
 
             // Fill About section with version
-            var assemblyVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
             // ProductVersion can be null if the assembly carries no version resource.
-            ZoomOSCVersion = assemblyVersion.ProductVersion;
+            ZoomOSCVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).ProductVersion;
             
         }
 
@@ -719,7 +718,7 @@ namespace ZoomOSCSidecar.ViewModels
             Profile profile = CollectCurrentProfile();
 
             // Serialize then convert to a string to send back to main view model
-            var jsonString = JsonSerializer.Serialize(profile, profile.GetType()).ToString();
+            var jsonString = JsonSerializer.Serialize(profile, profile.GetType());
             MainWindowViewModel.RVM.WriteMessage("Struct update: " + jsonString );
         }
 
@@ -846,9 +845,8 @@ namespace ZoomOSCSidecar.ViewModels
 
 
                         // Deserialize the file into the profileSelected object
-                        Profile profile = await JsonSerializer.DeserializeAsync<Profile>(
+                        profileSelected = await JsonSerializer.DeserializeAsync<Profile>(
                             fs);
-                        profileSelected = profile; 
 
                         // Fill UI element
                         TxIP = profileSelected.TransmitIP != null ? profileSelected.TransmitIP : TxIP;
@@ -936,9 +934,6 @@ namespace ZoomOSCSidecar.ViewModels
         private void EditPreferencesFunction()
         {
             Profile profile = CollectCurrentProfile();
-
-            // Serialize then convert to a string
-            var jsonString = JsonSerializer.Serialize(profile, profile.GetType()).ToString();
 
             // Save preferences file as JSON
             SavePreferences(profile);
@@ -1091,7 +1086,7 @@ namespace ZoomOSCSidecar.ViewModels
             Profile currentProfile = CollectCurrentProfile();
 
             // Serialize it into a string to write into the file
-            var jsonString = JsonSerializer.Serialize(currentProfile, currentProfile.GetType()).ToString();
+            var jsonString = JsonSerializer.Serialize(currentProfile, currentProfile.GetType());
 
             // Write it to the file path specified by the user
             using (FileStream fs = File.Create(result))
@@ -1128,9 +1123,7 @@ namespace ZoomOSCSidecar.ViewModels
                 using (FileStream fs = File.Create(path))
                 {
                     StatusValue = $"{DateTime.Now.ToString("HH:mm:ss")}: Profile file was not found, creating empty JSON\n" + StringExtensions.LimitLines(StatusValue);
-                    string s = ("{}");
-
-                    Byte[] info = new UTF8Encoding(true).GetBytes(s);
+                    Byte[] info = new UTF8Encoding(true).GetBytes("{}");
                     fs.Write(info, 0, info.Length);
                 }
             }

@@ -36,12 +36,9 @@ namespace ZoomOSCSidecar.ViewModels
             ZoomOSCCommand = ReactiveCommand.Create(ZoomOSCFunction);
             DeactivateCommand = ReactiveCommand.Create(DeactivateFunction);
 
-            FileVersionInfo myFileVersionInfo;
-            string assemblyLocation = Assembly.GetExecutingAssembly().Location;
             // The version comes from the running assembly's file version resource, not from its
             // assembly version attribute.
-            myFileVersionInfo = FileVersionInfo.GetVersionInfo(assemblyLocation);
-            ZoomOSCVersion = myFileVersionInfo.ProductVersion;
+            ZoomOSCVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).ProductVersion;
             Update = _update;
             HasBeenDeactivated = false;
         }

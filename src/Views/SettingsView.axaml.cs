@@ -20,8 +20,7 @@ namespace ZoomOSCSidecar.Views
         {
             // Taking focus onto the grid makes any focused TextBox lose focus, so its
             // LostFocus-style handler pushes the pending value to the settings model.
-            var focusme = this.Get<Grid>("SettingsGrid");
-            focusme.Focus();
+            this.Get<Grid>("SettingsGrid").Focus();
         }
 
         public void ElementFocusChanged(object sender, RoutedEventArgs e)
