@@ -1007,7 +1007,7 @@ namespace ZoomOSCSidecar.ViewModels
                     // If the file is kept, the next auto-save overwrites it anyway.
                     if (await MessageBox.Show("Error", "Error reading from preferences file.\n Resetting to default values.\n\n Would you like to delete the file?", MessageBox.MessageBoxButtons.YesNo) == MessageBox.MessageBoxResult.Yes)
                     {
-                        File.Delete(Path.Combine(UserPath, "ZoomOSCPreferences.zosc"));
+                        File.Delete(path);
                     }
                     profileSelected = new Profile()
                     {
